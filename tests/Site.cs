@@ -1,4 +1,5 @@
 using System.Net;
+using System.Text.RegularExpressions;
 
 public class Site
 {
@@ -8,4 +9,19 @@ public class Site
     };
 
     public static Task<string> Get(string path) => new Site().Client.GetStringAsync(path);
+
+    public async Task<HttpResponseMessage> PostBack(string path, string target, string argument = "", params string[] fields)
+    {
+        string html = await Client.GetStringAsync(path);
+        var form = Regex.Matches(html, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"")
+            .ToDictionary(m => m.Groups[1].Value, m => WebUtility.HtmlDecode(m.Groups[2].Value));
+        form["__EVENTTARGET"] = target;
+        form["__EVENTARGUMENT"] = argument;
+        for (int i = 0; i < fields.Length; i += 2)
+            form[fields[i]] = fields[i + 1];
+        return await Client.PostAsync(path, new FormUrlEncodedContent(form));
+    }
+
+    public Task<HttpResponseMessage> SignIn(string user, string password) =>
+        PostBack("default.aspx", "", "", "txt_user", user, "txt_pwd", password, "btn_login", "Sign in");
 }

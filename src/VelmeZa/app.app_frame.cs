@@ -125,9 +125,9 @@ namespace app
                 {
                     this.Page.Header.Title = Session["pageTitle"].ToString();
                 }
-                else if (System.IO.File.Exists(HttpContext.Current.Server.MapPath(".") + "\\maxbloxtitle.ini"))
+                else if (System.IO.File.Exists(Path.Combine(HttpContext.Current.Server.MapPath("."), "maxbloxtitle.ini")))
                 {
-                    StreamReader sr = new StreamReader(HttpContext.Current.Server.MapPath(".") + "\\maxbloxtitle.ini");
+                    StreamReader sr = new StreamReader(Path.Combine(HttpContext.Current.Server.MapPath("."), "maxbloxtitle.ini"));
 
                     Session["pageTitle"] = sr.ReadLine();
 
