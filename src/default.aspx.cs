@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.Data;
+using System.Security.Cryptography;
 using System.Web.UI.WebControls;
 
 public partial class _default : System.Web.UI.Page
@@ -11,8 +12,8 @@ public partial class _default : System.Web.UI.Page
 
     protected void btn_login_Click(object sender, EventArgs e)
     {
-        DataRow dr = new HDDatabase().GetTableRow("select * from sy_usr where user_id='" + txt_user.Text.Replace("'", "''") + "' and password='" + txt_pwd.Text.Replace("'", "''") + "'");
-        if (dr == null)
+        DataRow dr = new HDDatabase().GetTableRow("select * from sy_usr where user_id='" + txt_user.Text.Replace("'", "''") + "'");
+        if (dr == null || !PasswordMatches(txt_pwd.Text, dr["password"].ToString()))
         {
             lbl_msg.Text = "The user id or password is wrong.";
             return;
@@ -23,5 +24,12 @@ public partial class _default : System.Web.UI.Page
         Session["company_id"] = dr["company_id"].ToString();
         Session["servercon"] = ConfigurationManager.ConnectionStrings["servercon"].ConnectionString;
         Response.Redirect(new Navigator().getUserHomePage());
+    }
+
+    static bool PasswordMatches(string password, string stored)
+    {
+        string[] saltAndHash = stored.Split(':');
+        using (var kdf = new Rfc2898DeriveBytes(password, Convert.FromBase64String(saltAndHash[0]), 10000, HashAlgorithmName.SHA256))
+            return Convert.ToBase64String(kdf.GetBytes(32)) == saltAndHash[1];
     }
 }

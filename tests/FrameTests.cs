@@ -12,9 +12,9 @@ public class FrameTests
 
     static string Location(HttpResponseMessage response) => response.Headers.Location?.OriginalString;
 
-    static string LastLogout(string userid)
+    static string UserColumn(string column, string userid)
     {
-        var sqlite = Process.Start(new ProcessStartInfo("sqlite3", [Environment.GetEnvironmentVariable("SITE_DB"), $"select last_logout from sy_usr where af_row_id='{userid}'"]) { RedirectStandardOutput = true });
+        var sqlite = Process.Start(new ProcessStartInfo("sqlite3", [Environment.GetEnvironmentVariable("SITE_DB"), $"select {column} from sy_usr where af_row_id='{userid}'"]) { RedirectStandardOutput = true });
         string value = sqlite.StandardOutput.ReadToEnd().Trim();
         sqlite.WaitForExit();
         return value;
@@ -32,6 +32,7 @@ public class FrameTests
     public async Task SignInLandsOnHomePageInsideTheFrame()
     {
         var site = new Site();
+        Assert.DoesNotContain("demo", UserColumn("password", "u1"));
         Assert.Equal("/Home.aspx?mn=M2", Location(await site.SignIn("demo", "demo")));
         string html = await site.Client.GetStringAsync("Home.aspx");
         Assert.Matches(@"<title>\s*MaxBlox\s*</title>", html);
@@ -73,9 +74,9 @@ public class FrameTests
     public async Task LogOutRecordsItAndEndsTheSession()
     {
         var site = await SignedIn("demo");
-        Assert.Equal("", LastLogout("u1"));
+        Assert.Equal("", UserColumn("last_logout", "u1"));
         Assert.Equal("/Logout.aspx?LG=default.aspx", Location(await site.PostBack("Home.aspx", "ctl00$lb_logout")));
-        Assert.NotEqual("", LastLogout("u1"));
+        Assert.NotEqual("", UserColumn("last_logout", "u1"));
         Assert.Equal("/default.aspx", Location(await site.Client.GetAsync("Logout.aspx?LG=default.aspx")));
         Assert.DoesNotContain("Demo User", await (await site.Client.GetAsync("Home.aspx")).Content.ReadAsStringAsync());
     }

@@ -22,8 +22,8 @@ create table sy_mnu(af_row_id text primary key, menu_id text, menu_name text, pa
 create table sy_role_mnu(role_id text, menu_id text, quick_link integer);
 create table sy_mnu_log(user_id text, menu_id text, accessed_on text);
 
-insert into sy_usr values ('u1', 'demo', 'Demo User', 'demo', 'R1', 'ACME', 'Home.aspx?mn=M2', null);
-insert into sy_usr values ('u2', 'model', 'Model Admin', 'model', 'R2', 'NGMODEL', '', null);
+insert into sy_usr values ('u1', 'demo', 'Demo User', 'IPU68NocmTdoexcxbjbpUw==:dvsHnnVyzWXdeH1MAh25nUolO/Ht2zhtDXXNVNhq2Cc=', 'R1', 'ACME', 'Home.aspx?mn=M2', null);
+insert into sy_usr values ('u2', 'model', 'Model Admin', 'iOZ62U2XCV8cB7PIQJTGqw==:pt8nV55nKtnpsCdsjGfsv4nlQJVqkca1s4ekSM6rDZ4=', 'R2', 'NGMODEL', '', null);
 insert into ngcompany values ('co1', 'ACME', 'Acme Ltd', 'images/acme-logo.png');
 insert into ngcompany values ('co2', 'NGMODEL', 'NG Model', '');
 insert into AD_Manager values ('ad1', 'co1', '<b>Ad one</b>', 1, 1);
