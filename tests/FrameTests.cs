@@ -78,6 +78,7 @@ public class FrameTests
         Assert.Equal("/Logout.aspx?LG=default.aspx", Location(await site.PostBack("Home.aspx", "ctl00$lb_logout")));
         Assert.NotEqual("", UserColumn("last_logout", "u1"));
         Assert.Equal("/default.aspx", Location(await site.Client.GetAsync("Logout.aspx?LG=default.aspx")));
+        Assert.Equal("/default.aspx", Location(await site.Client.GetAsync("Logout.aspx?LG=http://example.com/")));
         Assert.DoesNotContain("Demo User", await (await site.Client.GetAsync("Home.aspx")).Content.ReadAsStringAsync());
     }
 
