@@ -83,8 +83,7 @@ public partial class mb_AjaxHandler : System.Web.UI.Page
             }
             if (_sb.Length > 0)
             {
-                string s = _sb.ToString();
-                rtnVal = s.TrimEnd(',');
+                rtnVal = _sb.ToString().TrimEnd(',');
                 rtnVal = "[ " + rtnVal + " ]";
             }
         }
@@ -136,9 +135,7 @@ public partial class mb_AjaxHandler : System.Web.UI.Page
             _oHDdb = new HDDatabase();
             _rtn_ds = _oHDdb.GetDataset("select * from sy_pg_ctr where page_id in (select af_row_id from sy_pg where page_id='" + quoteSqlValue(sourcePage) + "') and control_id ='" + quoteSqlValue(sourceControl) + "';" +
                                         "select * from sy_bnd where bind_id in (select control_bind_id  from sy_pg_ctr where page_id in (select af_row_id from sy_pg where page_id='" + quoteSqlValue(sourcePage) + "') and control_id ='" + quoteSqlValue(sourceControl) + "');");
-            string sql = "";
-
-            sql = "select * from " + _rtn_ds.Tables[1].Rows[0]["bind_table"].ToString() + " where " + _rtn_ds.Tables[1].Rows[0]["bind_text"].ToString() + "='" + quoteSqlValue(sourceControlValue) + "';";
+            string sql = "select * from " + _rtn_ds.Tables[1].Rows[0]["bind_table"].ToString() + " where " + _rtn_ds.Tables[1].Rows[0]["bind_text"].ToString() + "='" + quoteSqlValue(sourceControlValue) + "';";
             sql = sql + "select * from " + _rtn_ds.Tables[1].Rows[0]["bind_table"].ToString() + " where " + _rtn_ds.Tables[1].Rows[0]["bind_value"].ToString() + "='" + quoteSqlValue(sourceControlHiddenValue) + "';";
             _rtn_ds_init = _oHDdb.GetDataset(sql);
             if (_rtn_ds_init.Tables[0].Rows.Count == 1)
@@ -196,7 +193,6 @@ public partial class mb_AjaxHandler : System.Web.UI.Page
     private string getReportNeeds(HttpRequest Request)
     {
         HDDatabase _ohdDb = new HDDatabase();
-        DataSet _rtnDS = new DataSet();
         DataTable _rtnDt = new DataTable();
         BindControl _oBndrCtrl = new BindControl();
         StringBuilder _sb = new StringBuilder();
@@ -218,8 +214,6 @@ public partial class mb_AjaxHandler : System.Web.UI.Page
                 {
                     sql = "select [" + _rtnDt.Rows[0]["control_id"].ToString() + "], [" + _rtnDt.Rows[0]["control_id"].ToString() + "] from " + tbl_nme;
                 }
-                _rtnDt = null;
-
                 _rtnDt = _ohdDb.GetDataTable(sql);
                 foreach (DataRow dr in _rtnDt.Rows)
                 {
@@ -228,8 +222,7 @@ public partial class mb_AjaxHandler : System.Web.UI.Page
 
                 if (_sb.Length > 0)
                 {
-                    string s = _sb.ToString();
-                    rtnVal = s.TrimEnd(',');
+                    rtnVal = _sb.ToString().TrimEnd(',');
                     rtnVal = "[ " + rtnVal + " ]";
                 }
 

@@ -73,11 +73,6 @@ namespace app
                 }
             }
 
-            if (Request.QueryString["pgs_id"] != null)
-            {
-                string strpageset = Request.QueryString["pgs_id"].ToString();
-            }
-
             if (Request.QueryString["mn"] != null)
             {
                 string menustr = "";
@@ -231,7 +226,6 @@ namespace app
             if (dtEmbedCode == null) return;
             if (!dtEmbedCode.Columns.Contains("code")) return;
             if (dtEmbedCode.Rows.Count < 1) return;
-            DynamicDisplayI ddds = new DynamicDisplayI();
             string code = "";
             try
             {
@@ -328,11 +322,8 @@ namespace app
         {
             try
             {
-                string query = "";
-                query = "select menu_name,parent_menu_id from sy_mnu where menu_id='" + strmenu.Replace("'", "''") + "'";
-                DataRow dr = null;
-
-                dr = hdds.hddb.GetTableRow(query);
+                string query = "select menu_name,parent_menu_id from sy_mnu where menu_id='" + strmenu.Replace("'", "''") + "'";
+                DataRow dr = hdds.hddb.GetTableRow(query);
                 if (dr != null)
                 {
                     string strmenuname = dr["menu_name"].ToString();
@@ -376,8 +367,7 @@ namespace app
             string strnavigate = "";
             try
             {
-                string query = "";
-                query = "select pageset_url_type,pageset_id,menu_click,pageset_url from sy_mnu where menu_id='" + strmenu.Replace("'", "''") + "'";
+                string query = "select pageset_url_type,pageset_id,menu_click,pageset_url from sy_mnu where menu_id='" + strmenu.Replace("'", "''") + "'";
                 DataRow dr = hdds.hddb.GetTableRow(query);
                 if (dr != null)
                 {
