@@ -113,10 +113,10 @@ public class security
 
     public void setLogo(ref Literal ltrl)
     {
-        string _rtn = hddb.GetColumnValue("select logo_url from ngcompany where company_id=(select company_id from sy_usr where af_row_id='" + userid + "')");
-        if (_rtn != "")
+        string logo_url = hddb.GetColumnValue("select logo_url from ngcompany where company_id=(select company_id from sy_usr where af_row_id='" + userid + "')");
+        if (logo_url != "")
         {
-            ltrl.Text = "<img src='" + _rtn + "' alt='logo' />";
+            ltrl.Text = "<img src='" + logo_url + "' alt='logo' />";
         }
     }
 }
